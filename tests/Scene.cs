@@ -17,12 +17,10 @@ public class Scene
 		Coroutine.RunFrames();
 	}
 
-	public void Run(IEnumerator routine) => Host.Run(services, routine);
-
 	public T Run<T>(System.Func<T, IEnumerator> call) where T : QuameLia_Response, new()
 	{
 		T r = new T();
-		Run(call(r));
+		Host.Run(services, call(r));
 		return r;
 	}
 

@@ -189,12 +189,13 @@ public static class QuameLiaServer
 		["custom_arenas/SaveArenaTex"] = (d, c, tex) =>
 		{
 			JsonObject arena = OwnArena(d, Token(d, c, "owner_user_id"), (string)c["arena_id"]);
-			MemoryStream png = new MemoryStream();
-			tex?.CopyTo(png);
-			if (!png.ToArray().AsSpan().StartsWith(pngSignature))
+			MemoryStream stream = new MemoryStream();
+			tex?.CopyTo(stream);
+			byte[] png = stream.ToArray();
+			if (!png.AsSpan().StartsWith(pngSignature))
 				throw Refused("tex is not a PNG");
 			d["textures"][(string)arena["_id"]] ??= new JsonObject();
-			d["textures"][(string)arena["_id"]][(string)c["tex_type"]] = Convert.ToBase64String(png.ToArray());
+			d["textures"][(string)arena["_id"]][(string)c["tex_type"]] = Convert.ToBase64String(png);
 			return new JsonObject();
 		},
 	};
