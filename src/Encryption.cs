@@ -40,7 +40,7 @@ public class Encryption : MonoBehaviour
 		CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write);
 		
 		// Encrypt current plain string
-		byte[] toEncrypt = ASCIIEncoding.ASCII.GetBytes(plainText);
+		byte[] toEncrypt = ASCIIEncoding.UTF8.GetBytes(plainText);
 		csEncrypt.Write(toEncrypt, 0, toEncrypt.Length);
 		
 		csEncrypt.FlushFinalBlock();

@@ -17,6 +17,10 @@ public class QuameLia_UserArenasResponse : QuameLia_ReasonResponse
             {
                 _arenas = new List<CustomArenaInfo>();
 
+                // An error reply holds a reason and no "arenas" field: the list stays empty.
+                if (!contentJson.HasField("arenas"))
+                    return _arenas;
+
                 foreach (JSONObject aj in contentJson["arenas"])
                 {
                     // Entries that are not objects or arrays are skipped rather than parsed.

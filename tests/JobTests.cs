@@ -42,6 +42,8 @@ public class JobTests
 
 		Assert.NotEqual(once, Encryption.EncryptString(text));
 		Assert.Equal(text, Encryption.DecryptString(once));
+		string accented = "{\"name\":\"Zoë\"}";
+		Assert.Equal(accented, Encryption.DecryptString(Encryption.EncryptString(accented)));
 		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Md5.Md5Sum("abc"));
 	}
 
@@ -216,6 +218,9 @@ public class JobTests
 		CustomArenaInfo arena = scene.Run<QuameLia_ArenaResponse>(x => QuameLia_Services.CustomArenas.GetArena(saved.id, x)).arena;
 
 		Assert.Contains(list.arenas, a => a.id == saved.id && a.name == "Dunes");
+		QuameLia_UserArenasResponse unknown = scene.Run<QuameLia_UserArenasResponse>(x => QuameLia_Services.CustomArenas.GetUserArenas(99, x));
+		Assert.Equal((false, "unknown id 99"), (unknown.success, unknown.reason));
+		Assert.Empty(unknown.arenas);
 		Assert.Equal((saved.id, 1, "Dunes"), (arena.id, arena.ownerUserId, arena.name));
 		CustomArenaInfo.Prop prop = Assert.Single(arena.props);
 		Assert.Equal(("crate", new Vector3(1, 2, 3), new Vector3(0, 90, 0), new Vector3(1, 1, 1.5f)), (prop.name, prop.pos, prop.rot, prop.scale));
