@@ -171,8 +171,8 @@ public static class QuameLiaServer
 		["quamelia_getweapons"] = (d, c, tex) => Pick(d, "weapons"),
 		["custom_arenas/GetUserArenas"] = (d, c, tex) =>
 		{
-			string owner = Find(d, "users", "id", (string)c["owner_user_id"])["id"].ToString();
-			return new JsonObject { ["arenas"] = new JsonArray(d["arenas"].AsArray().Where(a => a["owner_user_id"].ToString() == owner).Select(a => a.DeepClone()).ToArray()) };
+			Find(d, "users", "id", (string)c["owner_user_id"]);
+			return new JsonObject { ["arenas"] = new JsonArray(d["arenas"].AsArray().Where(a => a["owner_user_id"].ToString() == (string)c["owner_user_id"]).Select(a => a.DeepClone()).ToArray()) };
 		},
 		["custom_arenas/GetArena"] = (d, c, tex) => new JsonObject { ["arena"] = Find(d, "arenas", "_id", (string)c["arena_id"]).DeepClone() },
 		["custom_arenas/SaveArena"] = (d, c, tex) =>
