@@ -7,7 +7,7 @@ using System.IO;
 public class Encryption : MonoBehaviour
 {
     public string k;		    // Private Key
-    public int iv;				// Intialization Vector
+    public int iv;				// Initialization vector length
     public int keySize;			// Key Size
     public CipherMode cipherMode;		// Cipher mode
     public PaddingMode paddingMode;	// Padding mode
@@ -31,7 +31,7 @@ public class Encryption : MonoBehaviour
 		rijndaelCipher.BlockSize = instance.keySize;
 		
 		// Set private key
-		rijndaelCipher.Key = ASCIIEncoding.UTF8.GetBytes(instance.k);
+		rijndaelCipher.Key = Encoding.UTF8.GetBytes(instance.k);
 		
 		// Initilize Vector
 		rijndaelCipher.GenerateIV();
@@ -40,7 +40,7 @@ public class Encryption : MonoBehaviour
 		CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write);
 		
 		// Encrypt current plain string
-		byte[] toEncrypt = ASCIIEncoding.UTF8.GetBytes(plainText);
+		byte[] toEncrypt = Encoding.UTF8.GetBytes(plainText);
 		csEncrypt.Write(toEncrypt, 0, toEncrypt.Length);
 		
 		csEncrypt.FlushFinalBlock();
@@ -50,20 +50,18 @@ public class Encryption : MonoBehaviour
 		csEncrypt.Close();
 			
 		// Prepend IV to data
-		byte[] tmp = new byte[instance.iv + encrypted.Length];
-		rijndaelCipher.IV.CopyTo(tmp, 0);
-		encrypted.CopyTo(tmp, instance.iv);
+		byte[] ivAndData = new byte[instance.iv + encrypted.Length];
+		rijndaelCipher.IV.CopyTo(ivAndData, 0);
+		encrypted.CopyTo(ivAndData, instance.iv);
 		
-		encrypted = AddNoise(tmp);
+		encrypted = AddNoise(ivAndData);
 		
-		string EncryptedString = System.Convert.ToBase64String(encrypted, 0, encrypted.Length);
-		
-		return EncryptedString;
+		return System.Convert.ToBase64String(encrypted, 0, encrypted.Length);
 	}
 	
 	public static string DecryptString(string cipherText)
 	{
-		string cipherString = string.Empty;
+		string plainText = string.Empty;
 
 		Byte[] toDecryptArray = System.Convert.FromBase64String(cipherText);
 
@@ -74,9 +72,9 @@ public class Encryption : MonoBehaviour
 		// Retrieve encrypted value and stored into "toBeDecrypt"
 		System.Array.Copy(toDecryptArray, instance.iv, toBeDecrypt, 0, toBeDecrypt.Length);
 		
-		// Retrieve iv value and stored into "Tmp"
-		byte[] Tmp = new byte[instance.iv];
-		System.Array.Copy(toDecryptArray, Tmp, instance.iv	);
+		// Retrieve iv value and stored into "ivBytes"
+		byte[] ivBytes = new byte[instance.iv];
+		System.Array.Copy(toDecryptArray, ivBytes, instance.iv);
 		
 		RijndaelManaged rijndaelCipher = new RijndaelManaged();
 		
@@ -90,68 +88,61 @@ public class Encryption : MonoBehaviour
 		rijndaelCipher.BlockSize = instance.keySize;
 		
 		// Set private key
-		rijndaelCipher.Key = ASCIIEncoding.UTF8.GetBytes(instance.k);
+		rijndaelCipher.Key = Encoding.UTF8.GetBytes(instance.k);
 		
 		// Parse IV from sourceString
-		rijndaelCipher.IV = Tmp;
+		rijndaelCipher.IV = ivBytes;
 		
-		ICryptoTransform rijndaelDecryptor = rijndaelCipher.CreateDecryptor();			
+		// Start decrypting.
+		MemoryStream memStream = new MemoryStream(toBeDecrypt);
 		
-		try {
-			// Start decrypting.
-			MemoryStream memStream = new MemoryStream(toBeDecrypt);
-			
-			using (CryptoStream csDecrypt = new CryptoStream(memStream, rijndaelCipher.CreateDecryptor(rijndaelCipher.Key, rijndaelCipher.IV), CryptoStreamMode.Read)) {
-				using (var reader = new StreamReader(csDecrypt)) {
-					cipherString = reader.ReadLine();
-				}
+		using (CryptoStream csDecrypt = new CryptoStream(memStream, rijndaelCipher.CreateDecryptor(rijndaelCipher.Key, rijndaelCipher.IV), CryptoStreamMode.Read)) {
+			using (var reader = new StreamReader(csDecrypt)) {
+				plainText = reader.ReadLine();
 			}
-				
-		} finally {
 		}
 		
-		return cipherString;
+		return plainText;
 	}
 	
 	static byte[] RemoveNoise(byte[] data)
 	{
-		string jkey = Md5.Md5Sum(instance.k);
-		int j = jkey.Length;
-		byte[] desc = new byte[data.Length];
-		int c = data.Length;
+		string keyHash = Md5.Md5Sum(instance.k);
+		int keyHashLength = keyHash.Length;
+		byte[] result = new byte[data.Length];
+		int length = data.Length;
 		int i = 0;
-		int curjkey = 0;
+		int keyHashIndex = 0;
 		
-		for (i = 0; i < c; i++, curjkey++)
+		for (i = 0; i < length; i++, keyHashIndex++)
 		{
-			if (curjkey >= j)
-				curjkey = 0;
-			int tmp = (int)(data[i] - jkey[curjkey]);
+			if (keyHashIndex >= keyHashLength)
+				keyHashIndex = 0;
+			int tmp = data[i] - keyHash[keyHashIndex];
 			if (tmp < 0) {
 				tmp += 256;
 			}
-			desc[i] = (byte)tmp;
+			result[i] = (byte)tmp;
 		}
 		
-		return desc;
+		return result;
 	}
 	
 	static byte[] AddNoise(byte[] data){
-		string jkey = Md5.Md5Sum(instance.k);
-		int j = jkey.Length;
-		byte[] desc = new byte[data.Length];
-		int c = data.Length;
+		string keyHash = Md5.Md5Sum(instance.k);
+		int keyHashLength = keyHash.Length;
+		byte[] result = new byte[data.Length];
+		int length = data.Length;
 		int i = 0;
-		int curjkey = 0;
+		int keyHashIndex = 0;
 		
-		for (i = 0; i < c; i++, curjkey++)
+		for (i = 0; i < length; i++, keyHashIndex++)
 		{
-			if (curjkey >= j)
-				curjkey = 0;
-			int tmp = (int)((data[i] + jkey[curjkey]) % 256);
-			desc[i] = (byte)tmp;
+			if (keyHashIndex >= keyHashLength)
+				keyHashIndex = 0;
+			result[i] = (byte)((data[i] + keyHash[keyHashIndex]) % 256);
 		}
 		
-		return desc;
+		return result;
 	}
 }
