@@ -5,9 +5,9 @@ using System.Text;
 public class Md5 : Object
 {
 	//MD5 hex digest of a string
-	public static string Md5Sum(string strToEncrypt){
+	public static string Md5Sum(string strToHash){
 		System.Text.UTF8Encoding ue = new System.Text.UTF8Encoding();
-		byte[] bytes = ue.GetBytes(strToEncrypt);
+		byte[] bytes = ue.GetBytes(strToHash);
 		
 		// hash bytes
 		MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();

@@ -51,15 +51,15 @@ public abstract class QuameLia_AbstractService : MonoBehaviour {
 			// false.
 			if (www.error == null && www.text != "")
 			{
-				JSONObject aux = new JSONObject(www.text);
-				r.success = aux["success"].n == 1;
+				JSONObject reply = new JSONObject(www.text);
+				r.success = reply["success"].n == 1;
 				// Only the "content" field is encrypted. Without it, such as on an error reply,
 				// the plain outer JSON becomes contentJson.
-				if (aux.HasField("content") && aux["content"] != null) //success will have content
+				if (reply.HasField("content") && reply["content"] != null) //success will have content
 				{
-					r.contentJson = new JSONObject(Encryption.DecryptString(aux["content"].str));
+					r.contentJson = new JSONObject(Encryption.DecryptString(reply["content"].str));
 				} else {//error---
-					r.contentJson = aux;
+					r.contentJson = reply;
 				}
 			}
 			else 

@@ -28,10 +28,10 @@ public class QuameLia_Stats : QuameLia_AbstractService  {
 		if (stats.Count > 0) {
 			// Copies the stats and then clears them before sending, so stats added during the
 			// request go into the next batch. A failed send does not restore the copied stats.
-			Dictionary<string, int> stats2 = new Dictionary<string, int>(stats);
+			Dictionary<string, int> statsToSend = new Dictionary<string, int>(stats);
 			stats.Clear();
 			QuameLia_Response r = new QuameLia_Response();
-			yield return StartCoroutine(QuameLia_Services.SubmitStats.Execute(stats2, r));
+			yield return StartCoroutine(QuameLia_Services.SubmitStats.Execute(statsToSend, r));
 		}
 	}
 	
