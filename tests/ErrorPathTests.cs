@@ -4,7 +4,7 @@ using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using Xunit;
 
-/// <summary>The refusals and failures the jobs rest on.</summary>
+/// <summary>The refusals and failures the services rest on.</summary>
 [Collection("scene")]
 public class ErrorPathTests
 {

@@ -4,13 +4,13 @@ using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job of ../shared/JOBS.md, through src/ as the host joins it.</summary>
+/// <summary>One test for each service of src/, through the scene as the host builds it.</summary>
 [Collection("scene")]
-public class JobTests
+public class ServiceTests
 {
 	readonly Scene scene;
 
-	public JobTests(Scene scene)
+	public ServiceTests(Scene scene)
 	{
 		this.scene = scene;
 	}
