@@ -20,8 +20,8 @@ public class QuameLia_Servers: QuameLia_AbstractService {
 	}
 	
 	/// <summary>
-	/// Numeric arguments are sent as their invariant-free ToString text, e.g. max_players 16
-	/// becomes "16"; every value travels as a string form field.
+	/// Numeric arguments are sent as their ToString text, e.g. max_players 16 becomes "16"; every
+	/// value travels as a string in the request JSON.
 	/// </summary>
 	public IEnumerator AddServer(int owner_user_id, string auth_token, string name, string arena, int max_players, string ip, string game_mode, int ping_limit, QuameLia_AddServerResponse r) {
         var data = new Dictionary<string, string>();
